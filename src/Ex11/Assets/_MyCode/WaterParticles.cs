@@ -118,7 +118,7 @@ public class WaterParticles : MonoBehaviour {
 
 	public Vector3 OffsetAt (Vector3 point) {
 		Vector3 sum = Vector3.zero;
-		hashTable.Query(point, 1f, delegate (Particle particle) {
+		hashTable.Query(point, 2f, delegate (Particle particle) {
 			Perturbation perturbation = particle.perturbation;
 			float sqrDist = (point - particle.position).sqrMagnitude;
 			if (sqrDist < perturbation.radius * perturbation.radius) {
