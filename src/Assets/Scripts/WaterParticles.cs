@@ -87,7 +87,7 @@ public class WaterParticles : MonoBehaviour {
 
 	public void PerturbationAtPoint (Vector3 origin, float amplitude, float radius, float velocity) {
 		const float tau = 2f * Mathf.PI;
-		float dispersionAngle = tau / (float)initialParticles;
+		float dispersionAngle = tau / initialParticles;
 
 		Perturbation perturbation = new Perturbation();
 		perturbation.velocity = velocity;
